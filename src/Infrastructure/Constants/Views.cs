@@ -1,0 +1,7 @@
+namespace ObneRia.Nop.Plugins.AjaxFilters.Pro.Infrastructure.Constants
+{
+    public class Views
+    {
+        public const string NopFiltersPro = "NopFiltersPro";
+    }
+}
