@@ -66,9 +66,17 @@ namespace Nop.Services.Catalog
             _localizationService = localizationService;
         }
 
+        /// <summary>
+        /// The categories in tree order: each after its parent, children in display order.
+        /// </summary>
         public Task<IList<Category>> GetAllCategoriesAsync(int storeId = 0, bool showHidden = false)
         {
-            return Task.FromResult<IList<Category>>(_categoryRepository.Table.OrderBy(c => c.DisplayOrder).ToList());
+            var categories = _categoryRepository.Table.OrderBy(c => c.DisplayOrder).ToList();
+            IEnumerable<Category> GetTree(int parentCategoryId) => categories
+                .Where(c => c.ParentCategoryId == parentCategoryId)
+                .SelectMany(c => GetTree(c.Id).Prepend(c));
+
+            return Task.FromResult<IList<Category>>(GetTree(0).ToList());
         }
 
         public Task<Category> GetCategoryByIdAsync(int categoryId)
