@@ -139,7 +139,7 @@ namespace ObneRia.Nop.Plugins.AjaxFilters.Pro.Controllers
                 }
                 else
                 {
-                    defaultModels = await (await this._categoryService.GetAllCategoriesAsync(0, false))
+                    defaultModels = await (await this._categoryService.GetAllCategoriesAsync(storeId, false))
                         .Where(x => !excludedCategoryIds.Contains(x.Id.ToString()))
                         .SelectAwait(async c => new BaseNopAjaxFiltersProModel()
                         {
