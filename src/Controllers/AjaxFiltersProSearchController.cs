@@ -95,8 +95,7 @@ namespace ObneRia.Nop.Plugins.AjaxFilters.Pro.Controllers
             var currentCustomer = await this._workContext.GetCurrentCustomerAsync();
             var customerRolesIds = await this.CustomerService.GetCustomerRoleIdsAsync(currentCustomer, false);
 
-            var workingLanguage = await _workContext.GetWorkingLanguageAsync();
-            var workingLanguageId = workingLanguage.Id;
+            var workingLanguageId = (await _workContext.GetWorkingLanguageAsync()).Id;
             var storeId = (await this._storeContext.GetCurrentStoreAsync()).Id;
             var cacheKey = this.StaticCacheManager.PrepareKeyForDefaultCache(CacheKeys.AjaxFiltersProCategoriesCacheKey,
                 customerRolesIds, workingLanguageId, storeId, parentCategoryId);
@@ -204,7 +203,6 @@ namespace ObneRia.Nop.Plugins.AjaxFilters.Pro.Controllers
             {
                 manufacturers = this._manufacturerService.GetManufacturersByIds(resultData.ManufacturerIds.ToArray());
             }
-            var manufacturersPagedList = manufacturers;
 
             IList<BaseNopAjaxFiltersProModel> models = new List<BaseNopAjaxFiltersProModel>();
 
@@ -220,7 +218,7 @@ namespace ObneRia.Nop.Plugins.AjaxFilters.Pro.Controllers
                 });
             }
 
-            foreach (var man in manufacturersPagedList)
+            foreach (var man in manufacturers)
             {
                 models.Add(new BaseNopAjaxFiltersProModel()
                 {
@@ -300,13 +298,13 @@ namespace ObneRia.Nop.Plugins.AjaxFilters.Pro.Controllers
                 }
             }
 
-            var manufacturerIdsForSpecificationFiltering = 0;
+            var manufacturerIdForSpecificationFiltering = 0;
             // With no category, the manufacturer is passed as the search's manufacturer argument,
             // not as a selected filter. GetManufacturers and Search split the same two cases the
             // same way.
             if (manufacturerId > 0 && categoryId == 0)
             {
-                manufacturerIdsForSpecificationFiltering = manufacturerId;
+                manufacturerIdForSpecificationFiltering = manufacturerId;
             }
 
             var store = await this._storeContext.GetCurrentStoreAsync();
@@ -314,7 +312,7 @@ namespace ObneRia.Nop.Plugins.AjaxFilters.Pro.Controllers
             // the selected options, the category ids and the manufacturer.
             var resultData = await this._productServiceNopAjaxFilters.SearchProductsAsync(categoryIds,
                 specificationFilterModelData, null, manufacturerFilterModelData, null,
-                0, 1, manufacturerIdsForSpecificationFiltering, 0, store.Id, null, null, null, 0, null, false, false, false, 0,
+                0, 1, manufacturerIdForSpecificationFiltering, 0, store.Id, null, null, null, 0, null, false, false, false, 0,
                 ProductSortingEnum.Position, false, false, false);
 
             IList<BaseNopAjaxFiltersProModel> models = new List<BaseNopAjaxFiltersProModel>();
@@ -407,26 +405,25 @@ namespace ObneRia.Nop.Plugins.AjaxFilters.Pro.Controllers
             this._queryStringBuilder.SetDataForQueryString(specificationFilterModel7Spikes, null,
                 manufacturerFilterModel7Spikes, null, null, null, null, null);
 
-            string redirectUrl;
+            string url;
             // A manufacturer with no category goes to the manufacturer page. Every other case
             // reaches here with a non-zero categoryId, because both ids being 0 returned earlier,
             // so it goes to the category page.
             if (manufacturerId > 0 && categoryId == 0)
             {
                 var manufacturer = await this._manufacturerService.GetManufacturerByIdAsync(manufacturerId);
-                redirectUrl = this.Url.RouteUrl("Manufacturer", new { SeName = await base.UrlRecordService.GetSeNameAsync(manufacturer) });
+                url = this.Url.RouteUrl("Manufacturer", new { SeName = await base.UrlRecordService.GetSeNameAsync(manufacturer) });
             }
             else
             {
                 var category = await this._categoryService.GetCategoryByIdAsync(categoryId);
-                redirectUrl = this.Url.RouteUrl("Category", new { SeName = await base.UrlRecordService.GetSeNameAsync(category) });
+                url = this.Url.RouteUrl("Category", new { SeName = await base.UrlRecordService.GetSeNameAsync(category) });
             }
 
             // The query string is read after SetDataForQueryString so that it reflects the
             // specification and manufacturer filters built above.
             string hashQuery = this._queryStringBuilder.GetQueryString(true);
             
-            var url = redirectUrl;
             if (this._localizationSettings.SeoFriendlyUrlsForLanguagesEnabled)
             {
                 string applicationPath = this.HttpContext.Request.PathBase;
@@ -435,15 +432,12 @@ namespace ObneRia.Nop.Plugins.AjaxFilters.Pro.Controllers
                 // back in front. Skipping this check would add the code twice.
                 if (!(await url.IsLocalizedUrlAsync(applicationPath, true)).Item1)
                 {
-                    PathString path;
                     // The returned bool is ignored. If the URL does not start with
                     // applicationPath, path keeps its default value, so this relies on RouteUrl
                     // output being rooted under PathBase.
-                    new PathString(url).StartsWithSegments(applicationPath, out path);
-                    var pathValue = path.Value;
-                    url =
-                        (pathValue.AddLanguageSeoCodeToUrl(applicationPath, false,
-                            await this._workContext.GetWorkingLanguageAsync()));
+                    new PathString(url).StartsWithSegments(applicationPath, out var path);
+                    url = path.Value.AddLanguageSeoCodeToUrl(applicationPath, false,
+                        await this._workContext.GetWorkingLanguageAsync());
                     url = applicationPath + url;
                 }
             }
