@@ -11,6 +11,7 @@ using ObneRia.Nop.Framework.Components;
 using ObneRia.Nop.Plugins.AjaxFilters.Domain;
 using ObneRia.Nop.Plugins.AjaxFilters.Pro.Domain.Settings;
 using ObneRia.Nop.Plugins.AjaxFilters.Pro.Extensions;
+using ObneRia.Nop.Plugins.AjaxFilters.Pro.Infrastructure.Constants;
 using ObneRia.Nop.Plugins.AjaxFilters.Pro.Models;
 
 namespace ObneRia.Nop.Plugins.AjaxFilters.Pro.Components
@@ -81,10 +82,9 @@ namespace ObneRia.Nop.Plugins.AjaxFilters.Pro.Components
                 {
                     case Domain.Enums.NopAjaxFiltersProUIMode.CategoryAndManufacturer:
                     case Domain.Enums.NopAjaxFiltersProUIMode.CategorySubcategoryAndManufacturer:
-                        var getCategoriesTask = this._categoryService.GetAllCategoriesAsync();
                         // Exclusion compares ids as strings, so an entry like "03" matches no
                         // category.
-                        var categories = (await getCategoriesTask).Where(x => !excludedCategoryIds.Contains(x.Id.ToString()));
+                        var categories = (await this._categoryService.GetAllCategoriesAsync()).Where(x => !excludedCategoryIds.Contains(x.Id.ToString()));
 
                         var manufacturers = await this._manufacturerService.GetAllManufacturersAsync();
 
@@ -98,9 +98,7 @@ namespace ObneRia.Nop.Plugins.AjaxFilters.Pro.Components
                         break;
                     case Domain.Enums.NopAjaxFiltersProUIMode.CategoryOnly:
                     case Domain.Enums.NopAjaxFiltersProUIMode.CategoryAndSubcategory:
-                        var categoriesTask = this._categoryService.GetAllCategoriesAsync();
-                        var resultCategories = await categoriesTask;
-                        var filteredCategories = resultCategories.Where(x => !excludedCategoryIds.Contains(x.Id.ToString()));
+                        var filteredCategories = (await this._categoryService.GetAllCategoriesAsync()).Where(x => !excludedCategoryIds.Contains(x.Id.ToString()));
                         if (!filteredCategories.Any())
                         {
                             return this.Content(string.Empty);
@@ -138,7 +136,7 @@ namespace ObneRia.Nop.Plugins.AjaxFilters.Pro.Components
             // The setting holds semicolon-separated id/position pairs sorted by position; only the
             // ids are kept, so position order drives the display order.
             var specificationAttributesOrderByPosition = this._convertToDictionaryHelper
-                .CreateDictionaryFromSemicolonSeparatedPairsSortedByValue<int, int>(specificationAttributeIds).Select(x => x.Key).ToArray<int>();
+                .CreateDictionaryFromSemicolonSeparatedPairsSortedByValue<int, int>(specificationAttributeIds).Select(x => x.Key).ToArray();
 
             var entities = this._specificationAttributeService.GetSpecificationAttributeByIds(specificationAttributesOrderByPosition);
             // Reorders the loaded entities to match the position-ordered id array.
@@ -158,8 +156,7 @@ namespace ObneRia.Nop.Plugins.AjaxFilters.Pro.Components
                 UIMode = this._nopAjaxFiltersProSettings.UIMode
             };
 
-            var view = View("NopFiltersPro", model);
-            return view;
+            return View(Views.NopFiltersPro, model);
         }
 
         #endregion
