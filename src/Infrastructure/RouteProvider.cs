@@ -1,4 +1,5 @@
 using ObneRia.Nop.Framework.Routing;
+using ObneRia.Nop.Plugins.AjaxFilters.Pro.Infrastructure.Constants;
 
 namespace ObneRia.Nop.Plugins.AjaxFilters.Pro.Infrastructure
 {
@@ -8,9 +9,6 @@ namespace ObneRia.Nop.Plugins.AjaxFilters.Pro.Infrastructure
         {
         }
 
-        /// <summary>
-        /// Must equal Plugin.SystemName, which is repeated here as a literal.
-        /// </summary>
-        protected override string PluginSystemName => "ObneRia.Nop.Plugins.AjaxFilters.Pro";
+        protected override string PluginSystemName => Plugin.SystemName;
     }
 }

@@ -22,8 +22,7 @@ namespace ObneRia.Nop.Plugins.AjaxFilters.Pro.Infrastructure.Constants
 
         public const string UrlInStore = "http://www.plugin-store.example/ajax-filters-pro-plugin-for-nopcommerce";
         /// <summary>
-        /// The widget settings store this value, and RouteProvider repeats it as a literal, so both
-        /// must stay equal.
+        /// The widget settings store this value.
         /// </summary>
         public const string SystemName = "ObneRia.Nop.Plugins.AjaxFilters.Pro";
         public const string Name = "Nop Ajax Filters Pro";
