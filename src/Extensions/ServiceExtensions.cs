@@ -15,13 +15,11 @@ namespace ObneRia.Nop.Plugins.AjaxFilters.Pro.Extensions
         /// </summary>
         public static SpecificationAttribute GetSpecificationAttributeByName(this ISpecificationAttributeService specificationAttributeService, string name)
         {
-            var specificationAttribute = EngineContext.Current
+            return EngineContext.Current
                 .Resolve<IRepository<SpecificationAttribute>>()
                 .Table
                 .Where(sa => sa.Name.Equals(name))
                 .FirstOrDefault();
-
-            return specificationAttribute;
         }
 
         /// <summary>

@@ -32,9 +32,7 @@ namespace ObneRia.Nop.Plugins.AjaxFilters.Pro.Infrastructure
         public override string GetConfigurationPageUrl()
         {
             // Points at the same admin route as the settings entry in Plugin.MenuItems.
-            var fullPluginUrl = $"{StoreLocation}Admin/AjaxFiltersProAdmin/Settings";
-
-            return fullPluginUrl;
+            return $"{StoreLocation}Admin/AjaxFiltersProAdmin/Settings";
         }
 
         /// <summary>
